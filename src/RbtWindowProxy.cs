@@ -32,8 +32,8 @@ namespace dotNETSpy
         /// </summary>
         private ProxyMgr m_ProxyMgr = null;
 		/// <summary>
-		/// Copied into each BaseProxy that GetControlFromHandle resolves. Nothing in this class
-		/// assigns it, so it holds Point.Empty unless SetMousePosition sets it.
+		/// Copied into each BaseProxy that GetControlFromHandle resolves. It holds Point.Empty
+		/// until SetMousePosition sets it.
 		/// </summary>
 		private Point m_CurPt = Point.Empty;
 
@@ -91,6 +91,16 @@ namespace dotNETSpy
             }
 
             return strFormName;
+        }
+
+        /// <summary>
+        /// Sets the mouse point that GetControlFromHandle copies into the control's proxy.
+        /// </summary>
+        /// <param name="x">X-coordinate in screen coordinates.</param>
+        /// <param name="y">Y-coordinate in screen coordinates.</param>
+        public void SetMousePosition(int x, int y)
+        {
+            m_CurPt = new Point(x, y);
         }
 
 		/// <summary>
@@ -620,7 +630,7 @@ namespace dotNETSpy
                 }
                 // Controls without an adapter use the reflection listing, whose separator is set
                 // by PropertyUtility.
-                return PropertyUtility.GetProperties(ctrl);
+                return PropertyUtility.GetProperties((object)ctrl);
 
             }
             catch (Exception ex)
@@ -965,9 +975,6 @@ namespace dotNETSpy
 	public interface IRbtWindowProxy
 	{
 		string GetContextFormName();
-		/// <summary>
-		/// Declared on the interface, but this file part of RbtWindowProxy does not implement it.
-		/// </summary>
 		void SetMousePosition(int x, int y);
 		IntPtr GetControlHandleFromPoint(int x, int y);
 		int GetControlInfoFromPoint(int x, int y, IntPtr pRecInfo);
@@ -1027,6 +1034,11 @@ namespace dotNETSpy
 	[Serializable,StructLayout(LayoutKind.Sequential,CharSet = CharSet.Auto)]
 	public struct MouseInfo
 	{
+		/// <summary>
+		/// The plain click, the mouseAction value the proxies record as a click.
+		/// </summary>
+		public const int MOUSE_ACTION_NORMAL = 0;
+
 		public int	mouseAction;
 		public int	buttonFlags;
 		public int	eventDelay;

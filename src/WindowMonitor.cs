@@ -118,9 +118,8 @@ namespace dotNETSpy
             
 			PlatformID platformID = System.Environment.OSVersion.Platform;
 
-			// Picks the same branch StartMonitor used. Non-Win32Windows platforms used the
-			// WinEvent hook.
-			if ( platformID == PlatformID.Win32Windows )
+			// Picks the same branch StartMonitor used. Only Win32NT used the WinEvent hook.
+			if ( platformID != PlatformID.Win32NT )
 			{
 				// win9X platform
 				Trace.Print("StopMonitor(): Win32Windows Platform. Calling StopMonitor on Helper class");

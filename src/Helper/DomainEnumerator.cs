@@ -65,11 +65,12 @@ namespace dotNETSpy.Helper
 					}					
 				}
 			}
-			// Enumeration is closed and the host COM object released even when a handler stopped
-			// the loop with break.
+			// Enumeration is closed and a COM host released even when a handler stopped the loop
+			// with break.
 			host.CloseEnum(domEnum);
 
-			Marshal.ReleaseComObject(host);
+			if(Marshal.IsComObject(host))
+				Marshal.ReleaseComObject(host);
 			host = null;
 		}
 	}

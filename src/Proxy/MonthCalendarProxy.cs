@@ -7,6 +7,21 @@ using System.Runtime.InteropServices;
 namespace dotNETSpy.Proxy
 {
 
+	/// <summary>
+	/// Week days numbered from Monday, named as DayOfWeek's names in capitals.
+	/// </summary>
+	[ComVisible(false)]
+	public enum WeekDays
+	{
+		MONDAY = 1,
+		TUESDAY,
+		WEDNESDAY,
+		THURSDAY,
+		FRIDAY,
+		SATURDAY,
+		SUNDAY
+	}
+
 	#region MonthCalendarProxy
 	/// <summary>
 	/// Summary description for MonthCalendarProxy.

@@ -13,6 +13,25 @@ namespace dotNETSpy.Proxy
 	[ComVisible(false)]
 	public class ProxyUtils
 	{
+		public const int ObjDataTestItems = DataTestType.DATATEST_CONTENTS;
+
+		// Row clicks that select, expand or collapse are recorded and replayed under these.
+		public const int ActionClick = ActionType.ACTION_SELECT;
+		public const int ActionDoubleClick = ActionType.ACTION_EXPAND;
+		public const int ActionCollapse = ActionType.ACTION_COLLAPSE;
+
+		// Object data formats: plain text, or a table whose first row holds the column names.
+		public const int FormatText = 4;
+		public const int FormatTable = (int)DataFormats.FORMAT_LIST_WITH_COL_HEADERS;
+
+		public const string FieldSeperator = ObjectDataConstants.COL_SEPARATOR;
+		public const string RecordSeperator = ObjectDataConstants.ROW_SEPARATOR;
+
+		public const int Status_Success = Status.SUCCESS;
+
+		public const string ACTION_STR_INDEX = ActionDataConstants.ACTPREFIX_INDEX;
+		public const string ACTION_STR_TEXT = ActionDataConstants.ACTPREFIX_TEXT;
+
 		/// <summary>
 		/// Gets the center point of a rectangle based on its dimensions.
 		/// </summary>

@@ -80,6 +80,16 @@ namespace dotNETSpy.Proxy
             return 1;
 		}
 		
+		/// <summary>
+		/// Asks the trackbar for its thumb rectangle, in client coordinates.
+		/// </summary>
+		private void GetThumbRect(out Rectangle rect)
+		{
+			RECT rc;
+			SendMessage(m_TrackBar.Handle, TBM_GETTHUMBRECT, 0, out rc);
+			rect = Rectangle.FromLTRB(rc.Left, rc.Top, rc.Right, rc.Bottom);
+		}
+
 		#region Win32Calls
 		// For getting the rectangle from the window handle of the tracker bar
 		private const int WM_USER = 0x400;
