@@ -5,7 +5,7 @@ RUN = BRANETRA_RTHOME=$(CURDIR)/src MONO_IOMAP=all xvfb-run -a mono
 
 test:
 	dotnet build tests
-	$(RUN) $(XUNIT) tests/bin/Debug/net48/dotNETSpy.Tests.dll -noshadow -parallel none -xml tests/bin/results.xml; \
+	rm -f tests/bin/results.xml; $(RUN) $(XUNIT) tests/bin/Debug/net48/dotNETSpy.Tests.dll -noshadow -parallel none -xml tests/bin/results.xml; \
 	status=$$?; grep -m1 -o 'passed="[0-9]*" failed="[0-9]*"' tests/bin/results.xml | tr -c '0-9' ' ' | awk '{print $$1 " passed, " $$2 " failed"}'; exit $$status
 
 example:

@@ -441,9 +441,18 @@ namespace dotNETSpy
                 return "";
             }
             
-            // The adapter is looked up but not used; the result is always an empty string.
+            // The adapter gives the recognition string for a plain click at the point.
             IControlProxy ctrlProxy = ProxyMgr.GetProxy(ctrl);
-            return "";
+            if (ctrlProxy == null)
+            {
+                return "";
+            }
+            MouseInfo mouseInfo = new MouseInfo();
+            mouseInfo.xStart = mouseInfo.xEnd = x;
+            mouseInfo.yStart = mouseInfo.yEnd = y;
+            mouseInfo.mouseAction = MouseInfo.MOUSE_ACTION_NORMAL;
+            int Action = ActionType.ACTION_DEFAULT;
+            return ctrlProxy.GetActionData(mouseInfo, ref Action);
         }
         
         /// <summary>

@@ -165,7 +165,7 @@ namespace dotNETSpy
 			if ( m_xmlReader == null )
 				InitXmlReader() ;
 			
-			IControlProxy proxy = CreateProxyForType( Ctrl.GetType() );
+			IControlProxy proxy = CreateProxyForType( Ctrl.GetType() ) ?? CreateDefaultProxyInstance( Ctrl.GetType() );
 			if ( proxy == null )
 				return -1 ;
 			try

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -30,6 +31,42 @@ namespace dotNETSpy.Tests
 		{
 			IntPtr unknown = WIN32.GetProp(form.Handle, "RBTSPYWINPROXY");
 			return unknown == IntPtr.Zero ? null : Marshal.GetObjectForIUnknown(unknown) as IRbtWindowProxy;
+		}
+
+		/// <summary>
+		/// The control's proxy, once a call by its handle has chosen one.
+		/// </summary>
+		public static object ProxyOf(Control control)
+		{
+			IntPtr unknown = WIN32.GetProp(control.Handle, "PROXY");
+			return unknown == IntPtr.Zero ? null : Marshal.GetObjectForIUnknown(unknown);
+		}
+
+		/// <summary>
+		/// The first control of the type named under the parent, depth first.
+		/// </summary>
+		public static Control Find(Control parent, string typeName)
+		{
+			foreach (Control child in parent.Controls)
+			{
+				Control found = child.GetType().FullName == typeName ? child : Find(child, typeName);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// The screen point at the centre of a rectangle in the control's client coordinates.
+		/// </summary>
+		public static Point Center(Control control, Rectangle client)
+		{
+			return control.PointToScreen(new Point(client.X + client.Width / 2, client.Y + client.Height / 2));
+		}
+
+		public static MouseInfo Mouse(int action, Point start, Point end)
+		{
+			return new MouseInfo { mouseAction = action, xStart = start.X, yStart = start.Y, xEnd = end.X, yEnd = end.Y };
 		}
 
 		/// <summary>

@@ -82,9 +82,9 @@ namespace dotNETSpy.Proxy
 				lbItem = type.GetProperty("SelectedIndex");
 				value = lbItem.GetValue(m_Ctrl, null);
 				// With a selected item this builds "Text=<item>;Index=<n>", otherwise just the
-				// index, but the method always returns an empty string; only Action is changed for
-				// callers.
+				// index.
 				ActionData = (ActionData == "") ? value.ToString() : ActionData + ";Index=" + value.ToString();
+				return ActionData;
 			}
 			catch (Exception ex)
 			{

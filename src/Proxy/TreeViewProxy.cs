@@ -80,7 +80,7 @@ namespace dotNETSpy.Proxy
 			Point ptClient = m_TreeView.PointToClient( new Point( mi.xStart , mi.yStart ) ) ;
 			TreeNode nodeStart = m_TreeView.GetNodeAt( ptClient ) ;
 
-			Point ptEndClient = m_TreeView.PointToClient( new Point( mi.yStart , mi.yEnd ) ) ;
+			Point ptEndClient = m_TreeView.PointToClient( new Point( mi.xEnd , mi.yEnd ) ) ;
 			TreeNode nodeEnd = m_TreeView.GetNodeAt( ptEndClient ) ;
 
 
@@ -142,7 +142,8 @@ namespace dotNETSpy.Proxy
 				return -1 ;
 
 			string strTreePath = null ;
-			string[] treepaths = Actionstr.Split( ';' ) ;
+			// A path may hold ";Index=n" itself: only ";Text=" starts the next one.
+			string[] treepaths = System.Text.RegularExpressions.Regex.Split( Actionstr , ";(?=Text=)" ) ;
 
 			int ret = -1 ;
 			for (int i = 0 , c = treepaths.Length ; i < c ; ++i )
