@@ -43,6 +43,38 @@ namespace dotNETSpy.Tests
 		}
 
 		/// <summary>
+		/// Calls with a zero-filled RecogInfo block and reads it back field by field, as Mono
+		/// cannot marshal its BSTR fields back with PtrToStructure.
+		/// </summary>
+		public static RecogInfo Recog(Func<IntPtr, int> call, out int result)
+		{
+			int size = Marshal.SizeOf(typeof(RecogInfo));
+			IntPtr block = Marshal.AllocCoTaskMem(size);
+			try
+			{
+				Marshal.Copy(new byte[size], 0, block, size);
+				result = call(block);
+				return new RecogInfo(Marshal.ReadInt32(block), Bstr(block, "Name"), Marshal.ReadInt32(block, Offset("Index")),
+					Bstr(block, "RobotType"), Bstr(block, "RealType"), Bstr(block, "Text"));
+			}
+			finally
+			{
+				Marshal.FreeCoTaskMem(block);
+			}
+		}
+
+		static int Offset(string field)
+		{
+			return (int)Marshal.OffsetOf(typeof(RecogInfo), field);
+		}
+
+		static string Bstr(IntPtr block, string field)
+		{
+			IntPtr bstr = Marshal.ReadIntPtr(block, Offset(field));
+			return bstr == IntPtr.Zero ? null : Marshal.PtrToStringBSTR(bstr);
+		}
+
+		/// <summary>
 		/// The first control of the type named under the parent, depth first.
 		/// </summary>
 		public static Control Find(Control parent, string typeName)
