@@ -30,7 +30,7 @@ namespace dotNETSpy.Tests
 		}
 
 		[Fact]
-		public void AMapOfTheTestsOwnGivesTheBaseProxysSelection()
+		public void AMapOfTheTestsOwnGivesTheBaseProxysSelectionAndItems()
 		{
 			string home = Path.Combine(Path.GetTempPath(), "dotNETSpy-map");
 			Directory.CreateDirectory(home);
@@ -49,6 +49,9 @@ namespace dotNETSpy.Tests
 					int action;
 					Assert.Equal("Text=b;Index=1", proxy.GetActionData(new MouseInfo(), combo.Handle, out action));
 					Assert.Equal(ActionType.ACTION_SELECT, action);
+					int format;
+					Assert.Equal("a\r\nb", proxy.GetObjectData(combo.Handle, "", 1, out format));
+					Assert.Equal("b", proxy.GetObjectData(combo.Handle, "", 2, out format));
 				}
 				finally
 				{

@@ -102,6 +102,24 @@ namespace dotNETSpy.Tests
 		}
 
 		/// <summary>
+		/// Records a plain click at the point on the control.
+		/// </summary>
+		public static string Record(IRbtWindowProxy proxy, Control control, Point pt, out int action)
+		{
+			return proxy.GetActionData(Mouse(0, pt, pt), control.Handle, out action);
+		}
+
+		/// <summary>
+		/// The playback point of a recorded action, in the control's client coordinates.
+		/// </summary>
+		public static Point Playback(IRbtWindowProxy proxy, Control control, string recorded, int action)
+		{
+			int xStart, yStart, xEnd, yEnd;
+			Assert.Equal(1, proxy.GetControlPlaybackPoints(control.Handle, recorded, action, out xStart, out yStart, out xEnd, out yEnd));
+			return control.PointToClient(new Point(xStart, yStart));
+		}
+
+		/// <summary>
 		/// Gives the window monitor's thread time to reach the form.
 		/// </summary>
 		public static IRbtWindowProxy WaitForProxy(Form form)
