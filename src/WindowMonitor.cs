@@ -121,7 +121,7 @@ namespace dotNETSpy
 			// Picks the same branch StartMonitor used. Only Win32NT used the WinEvent hook.
 			if ( platformID != PlatformID.Win32NT )
 			{
-				// win9X platform
+				// Win9X and other non-NT platforms: the THelper branch
 				Trace.Print("StopMonitor(): Win32Windows Platform. Calling StopMonitor on Helper class");
 				ret = HELPER.StopMonitor() < 0 ? false : true;
 			}
