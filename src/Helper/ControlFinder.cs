@@ -17,8 +17,7 @@ namespace dotNETSpy.Helper
 		private IntPtr  m_hWnd = IntPtr.Zero;
 		private object  m_Extra = null;
 		/// <summary>
-		/// Never cleared between calls, so a lookup that finds nothing in any domain can return the
-		/// control left over from an earlier call.
+		/// Cleared at the start of every lookup.
 		/// </summary>
 		private object  m_RetObj = null;
 		private CrossDomainOperations m_Oprn = CrossDomainOperations.NONE;
@@ -161,6 +160,7 @@ namespace dotNETSpy.Helper
 			m_hWnd = hWnd;
 			m_Oprn = Oprn;
 			m_Extra = extra;
+			m_RetObj = null;
 		
 			DomainEnumerator DomainEnum = new DomainEnumerator();
 			DomainEnum.AppDomainFound += new DomainEnumerator.AppDomainHandler(OnAppDomainFound);	

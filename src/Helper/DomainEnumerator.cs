@@ -32,7 +32,10 @@ namespace dotNETSpy.Helper
 				if(AppDomainFound(currDomain,new EventArgs()) == 1)
 					return;
 			}
-			catch(Exception){}
+			catch(Exception e)
+			{
+				Trace.Print("DomainEnumerator::Enumerate():Exception occurred : " + e.Message);
+			}
 
 			CorRuntimeHost host = new CorRuntimeHost();
 			IntPtr domEnum = IntPtr.Zero;

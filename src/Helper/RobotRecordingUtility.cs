@@ -56,10 +56,9 @@ namespace dotNETSpy.Helper
 					Point childPt	= childCtrl.PointToClient(pt);
 
 					//the transformation didn't work, so the original parent source is to be used.
-					if(childPt.X > 0 && childPt.Y > 0)
+					if(childPt.X >= 0 && childPt.Y >= 0)
 						pt = childPt;
-					// A converted point with a zero or negative coordinate is dropped and the
-					// parent's point is used unchanged.
+					// A converted point with a negative coordinate is not used.
 					RecChildCtrlAtPoint(childCtrl,pt,ref bVisible,ref ctrlToFind);
 					
 				}

@@ -55,7 +55,7 @@ namespace dotNETSpy.Proxy
 				// Do nothing if the mouse action is a drag operation
 				// this is identified by a diff b/w start (x,y)
 				// and end (x,y) co-ordinates
-				if (mi.xStart != mi.xEnd && mi.yStart != mi.yEnd)
+				if (mi.xStart != mi.xEnd || mi.yStart != mi.yEnd)
 					return string.Empty;
 
 				if (mi.mouseAction == 0)	// Click
@@ -135,12 +135,12 @@ namespace dotNETSpy.Proxy
 				}
 
 				// The index is tried first, and the text only overrides it when the item at that
-				// index no longer carries the recorded text, so a reordered list still replays on
-				// the right item.
+				// index no longer carries the recorded text, or is gone, so a reordered or shorter
+				// list still replays on the right item.
 				if(iIndex != -1)	// List Index Based
 				{
-					item = list_view.Items[iIndex];
-					if( strItem != "" && item.Text != strItem)
+					item = iIndex < list_view.Items.Count ? list_view.Items[iIndex] : null;
+					if( strItem != "" && (item == null || item.Text != strItem))
 						item = GetListItemFromText(list_view, strItem);
 				}
 				else

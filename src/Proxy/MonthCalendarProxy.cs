@@ -186,8 +186,8 @@ namespace dotNETSpy.Proxy
 				SplitDates(Actionstr, out dtStart, out dtEnd);
 			
               
-				// SplitDates leaves MinValue for a missing or unparsable date, so this means the
-				// string held no usable date.
+				// SplitDates leaves MinValue for a missing date, and for both on an unparsable one,
+				// so this means the string held no usable date.
 				if (dtStart == DateTime.MinValue &&  dtEnd == DateTime.MinValue)
 					return -1;
 
@@ -280,8 +280,7 @@ namespace dotNETSpy.Proxy
 			{
 				foreach (string date in dates)
 				{
-					// On a parse failure the dates parsed before it are kept and the rest stay at
-					// MinValue.
+					// On a parse failure both dates are set back to MinValue.
 					if(date.StartsWith("StartDate"))
 						StartDate = DateTime.Parse(date.Substring("StartDate".Length + 1));
 					if(date.StartsWith("EndDate"))
@@ -291,6 +290,7 @@ namespace dotNETSpy.Proxy
 			catch(Exception e)
 			{
 				Trace.Print("Exception " + e.Message);
+				StartDate = EndDate = DateTime.MinValue;
 			}
 		}
 		#endregion
