@@ -912,12 +912,12 @@ namespace dotNETSpy
         /// <returns>True if the hook was installed, false otherwise.</returns>
         public bool InstallHook(int ProcId, int ThreadId, WinEventProc WinEventDelegate)
         {
-            // In-context hooks need the module holding the callback. The delegate must also stay
-            // referenced by the caller for the hook's lifetime, or the collected delegate will be
-            // called.
-            IntPtr hInstance = Marshal.GetHINSTANCE(this.GetType().Module);
+            // A managed delegate cannot be mapped into another process, so the hook is out of
+            // context and takes no module. The delegate must also stay referenced by the caller
+            // for the hook's lifetime, or the collected delegate will be called.
+            IntPtr hInstance = IntPtr.Zero;
             // Only create and destroy events are hooked, the range 0x8000 to 0x8001.
-            m_hWinEventHook = SetWinEventHook(EVENT_OBJECT_CREATE, EVENT_OBJECT_DESTROY, hInstance, WinEventDelegate, ProcId, ThreadId, WINEVENT_INCONTEXT);
+            m_hWinEventHook = SetWinEventHook(EVENT_OBJECT_CREATE, EVENT_OBJECT_DESTROY, hInstance, WinEventDelegate, ProcId, ThreadId, WINEVENT_OUTOFCONTEXT);
             if (m_hWinEventHook == IntPtr.Zero)
             {
                 return false;
@@ -947,7 +947,7 @@ namespace dotNETSpy
 
 
         [ComVisible(false)]
-        public delegate void WinEventProc(IntPtr hWinEventHook, int ev, IntPtr hWnd, long idObject, long idChild, int dwEventThread, int dwmsEventTime);
+        public delegate void WinEventProc(IntPtr hWinEventHook, int ev, IntPtr hWnd, int idObject, int idChild, int dwEventThread, int dwmsEventTime);
 
         [DllImport("user32", EntryPoint = "SetWinEventHook")]
         public static extern IntPtr SetWinEventHook(int eventMin, int eventMax, IntPtr hmodWinEventProc,

@@ -198,6 +198,8 @@ namespace dotNETSpy
 
 						return 1;
 					}
+					// The property does not hold the reference, so it is given back.
+					Marshal.Release(ptr);
 				}
 			}
 			catch(Exception e1)
@@ -265,8 +267,8 @@ namespace dotNETSpy
 
 		/// <summary>
 		/// Walks from the control's own type up through its bases. The first configured proxy that
-		/// loads wins. The type must derive from Control, and the loop ends on reaching Control, so
-		/// Control itself is never looked up.
+		/// loads wins. The type must be a Control, and the loop ends on reaching Control, so
+		/// Control itself is looked up only for a plain Control.
 		/// </summary>
 		private IControlProxy CreateProxyForType( Type type )
 		{
@@ -295,7 +297,7 @@ namespace dotNETSpy
 				}
 				Type BaseType = CurrentType.BaseType;
 				CurrentType = BaseType ;
-			} while( CurrentType != typeof (Control) );
+			} while( CurrentType.IsSubclassOf( typeof (Control) ) );
 
 			return proxyType ;
 		}
@@ -307,17 +309,17 @@ namespace dotNETSpy
 			   of the Security constraint in LoadFrom which we will do later. */
 			Assembly assemblyRef = null ;
 
-			// Assembly.Load is tried only for text without a Path.HasExtension extension that
-			// contains both "PublicKeyToken" and "Version". Other text without an extension goes
-			// to LoadWithPartialName, and text with an extension goes to LoadFrom. Each failure is
-			// only logged.
+			// Assembly.Load is tried first for text that contains both "PublicKeyToken" and
+			// "Version", whose version dots read as an extension. Other text without a
+			// Path.HasExtension extension goes to LoadWithPartialName, and text with an extension
+			// goes to LoadFrom. Each failure is only logged.
 			bool bPathFormatCorrect = System.IO.Path.HasExtension( AssemblyFile );
 			bool bAssemblyFullNameCorrect = ( AssemblyFile.IndexOf("PublicKeyToken") == -1 ) ? false : true ;
 			bAssemblyFullNameCorrect &= ( AssemblyFile.IndexOf("Version") == -1) ? false : true ;
 
 			try
 			{
-				if ( !bPathFormatCorrect && bAssemblyFullNameCorrect )
+				if ( bAssemblyFullNameCorrect )
 				{
 					assemblyRef = Assembly.Load( AssemblyFile );
 				}

@@ -57,7 +57,9 @@ namespace dotNETSpy
 		/// <returns></returns>
 		public bool StartMonitor(IWindowInfestor wndInfestor)
 		{
-			// Clears references left from an earlier run before new ones are set.
+			// Stops a monitor that is still running, then clears references left from an earlier
+			// run before new ones are set.
+			StopMonitor();
 			Cleanup();
 			Application.ApplicationExit += new System.EventHandler(OnApplicationExit);
 			Trace.Print("StartMonitor( ):Application Exit listener is setup");
@@ -172,13 +174,13 @@ namespace dotNETSpy
 		/// </param>
 		/// <param name="dwEventThread"></param>
 		/// <param name="dwmsEventTime">event time </param>
-		private void WinEventProcHandler ( IntPtr hWinEventHook, int ev, IntPtr hWnd, long idObject, long idChild, int dwEventThread, int dwmsEventTime )
+		private void WinEventProcHandler ( IntPtr hWinEventHook, int ev, IntPtr hWnd, int idObject, int idChild, int dwEventThread, int dwmsEventTime )
 		{
 			if(idObject != 0) 
 			{
 				// We ignore any child objects other than the client area
 				// and we only care about the window.
-                if (idObject != 0xFFFFFFFC)
+                if ((uint)idObject != WinEventHook.OBJID_CLIENT)
                     return;
 			}
             // The style is read before the switch. On destroy the window may already be gone,

@@ -23,7 +23,9 @@ namespace dotNETSpy.Tests
 		{
 			ToolBar toolBar = new ToolBar { Buttons = { "Open" } };
 			DataGrid grid = new DataGrid { Dock = DockStyle.Bottom };
-			grid.SetDataBinding(People(), "People");
+			DataSet people = People();
+			people.Relations.Add("Reports", people.Tables[0].Columns["Name"], people.Tables[0].Columns.Add("Boss"), false);
+			grid.SetDataBinding(people, "People");
 			Button button = new Button();
 			using (Form form = new Form { Controls = { toolBar, grid, button } })
 			{
@@ -34,7 +36,7 @@ namespace dotNETSpy.Tests
 				Assert.Equal(1, proxy.EnumObjectDataTests(grid.Handle, out tests));
 				Assert.Equal(5u, Assert.Single(tests).Id);
 				int format;
-				Assert.Equal("Name\tAge\t\r\nAnn\t31\t\r\nBob\t42\t\r\n", proxy.GetObjectData(grid.Handle, "", 5, out format));
+				Assert.Equal("Name\tAge\tBoss\t\r\nAnn\t31\t\t\r\n\tReports\r\nBob\t42\t\t\r\n\tReports\r\n", proxy.GetObjectData(grid.Handle, "", 5, out format));
 				Assert.Equal(4, format);
 				Assert.Equal(-1, proxy.EnumObjectDataTests(button.Handle, out tests));
 			}

@@ -35,11 +35,13 @@ namespace dotNETSpy.Tests
 			string home = Path.Combine(Path.GetTempPath(), "dotNETSpy-map");
 			Directory.CreateDirectory(home);
 			File.WriteAllText(Path.Combine(home, "Robot.NET-Proxies.xml"), "<types><type NAME='System.Windows.Forms.ComboBox'>"
-				+ "<assembly CODEBASE='dotNETSpy' TYPE='dotNETSpy.Proxy.BaseProxy' /></type></types>");
+				+ "<assembly CODEBASE='dotNETSpy' TYPE='dotNETSpy.Proxy.BaseProxy' /></type><type NAME='System.Windows.Forms.ListBox'><assembly CODEBASE='"
+				+ typeof(BaseProxy).Assembly.FullName + "' TYPE='dotNETSpy.Proxy.BaseProxy' /></type></types>");
 			string shipped = Environment.GetEnvironmentVariable("BRANETRA_RTHOME");
 			ComboBox combo = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
 			combo.Items.AddRange(new object[] { "a", "b" });
-			using (Form form = new Form { Controls = { combo } })
+			ListBox list = new ListBox();
+			using (Form form = new Form { Controls = { combo, list } })
 			{
 				Environment.SetEnvironmentVariable("BRANETRA_RTHOME", home);
 				try
@@ -52,6 +54,8 @@ namespace dotNETSpy.Tests
 					int format;
 					Assert.Equal("a\r\nb", proxy.GetObjectData(combo.Handle, "", 1, out format));
 					Assert.Equal("b", proxy.GetObjectData(combo.Handle, "", 2, out format));
+					proxy.GetParentHandle(list.Handle);
+					Assert.IsType<BaseProxy>(Spy.ProxyOf(list));
 				}
 				finally
 				{

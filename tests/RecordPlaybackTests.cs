@@ -30,6 +30,7 @@ namespace dotNETSpy.Tests
 				Assert.Equal(1, proxy.GetControlPlaybackPoints(tree.Handle, recorded, action, out xStart, out yStart, out xEnd, out yEnd));
 				Assert.Same(second, tree.GetNodeAt(tree.PointToClient(new Point(xStart, yStart))));
 				Assert.Same(other, tree.GetNodeAt(tree.PointToClient(new Point(xEnd, yEnd))));
+				Assert.Equal("", Spy.Record(proxy, tree, tree.PointToScreen(new Point(5, tree.ClientSize.Height - 5)), out action));
 			}
 		}
 
@@ -233,6 +234,10 @@ namespace dotNETSpy.Tests
 				proxy.PlaybackAction(bar.Handle, "", ScrollConstants.SCROLLACTION_BOTTOM);
 				Assert.Equal(100, bar.Value);
 				proxy.PlaybackAction(bar.Handle, "", ScrollConstants.SCROLLACTION_TOP);
+				Assert.Equal(0, bar.Value);
+				proxy.PlaybackAction(bar.Handle, "", ScrollConstants.SCROLLACTION_LINEDOWN);
+				Assert.Equal(1, bar.Value);
+				proxy.PlaybackAction(bar.Handle, "", ScrollConstants.SCROLLACTION_LINEUP);
 				Assert.Equal(0, bar.Value);
 				proxy.PlaybackAction(bar.Handle, "Position=500", ScrollConstants.SCROLLACTION_VERTSCROLLTO);
 				Assert.Equal(0, bar.Value);

@@ -39,7 +39,8 @@ namespace dotNETSpy.Tests
 		public void InfoByHandleGivesTheControlOrMinusOne()
 		{
 			ListBox list = new ListBox { Name = "List" };
-			using (Form form = new Form { Controls = { list } })
+			Control plain = new Control();
+			using (Form form = new Form { Controls = { list, plain } })
 			{
 				IRbtWindowProxy proxy = Spy.Infest(form);
 				int result;
@@ -48,6 +49,8 @@ namespace dotNETSpy.Tests
 				Assert.Equal("List", info.Name);
 				Assert.Equal(0, info.Index);
 				Assert.Equal("System.Windows.Forms.ListBox", info.RobotType);
+				info = Spy.Recog(block => proxy.GetControlInfoFromHandle(plain.Handle, block), out result);
+				Assert.Equal("System.Windows.Forms.Control", info.RobotType);
 				Spy.Recog(block => proxy.GetControlInfoFromHandle(NoControl, block), out result);
 				Assert.Equal(-1, result);
 			}
@@ -97,6 +100,11 @@ namespace dotNETSpy.Tests
 				Assert.Equal(FlatStyle.Popup, button.FlatStyle);
 				Assert.Equal(1, proxy.SetProperty(button.Handle, "FlatStyle", "0"));
 				Assert.Equal(FlatStyle.Flat, button.FlatStyle);
+				Assert.Equal(1, proxy.SetProperty(button.Handle, "Anchor", "Bottom, Right"));
+				Assert.Equal(AnchorStyles.Bottom | AnchorStyles.Right, button.Anchor);
+				proxy.GetPropertyInfoByName(button.Handle, "TabStop", out value, out type);
+				Assert.Equal(1, proxy.SetProperty(button.Handle, "TabStop", value));
+				Assert.True(button.TabStop);
 				Assert.Equal(60103, proxy.SetProperty(button.Handle, "NoSuchProperty", "1"));
 				Assert.Equal(60101, proxy.SetProperty(button.Handle, "Handle", "1"));
 				Assert.Equal(60006, proxy.SetProperty(NoControl, "Text", "x"));

@@ -94,7 +94,7 @@ namespace dotNETSpy.Helper
 			try
 			{
 				// Error code from the lookup: 60103 for no such property, 60001 for a null value,
-				// 1 otherwise.
+				// -1 when the lookup throws, 1 otherwise.
 				int  nErr = 1;
 				object propVal =  GetPropertyValue(c , Property , out nErr);
 				// A null value returns the lookup's error code instead of -1.
@@ -146,7 +146,7 @@ namespace dotNETSpy.Helper
 			{
 				Type ObjType			= c.GetType();
 				// GetProperty throws on ambiguous names such as indexers or shadowed properties;
-				// the catch then returns null with PropErr still 1.
+				// the catch then returns null with PropErr -1.
 				PropertyInfo objPropInfo= ObjType.GetProperty(Property);
 				if(objPropInfo == null)
 				{
@@ -170,6 +170,7 @@ namespace dotNETSpy.Helper
 			catch(Exception e)
 			{
 				Trace.Print("WindowProxy::GetPropertyValue( ).Exception " + e.Message);
+				PropErr = -1;
 			}
 			return null;
 		}
@@ -312,6 +313,9 @@ namespace dotNETSpy.Helper
 				
 					return Enum.Parse(EnumType,iVal.ToString(),false);
 			}
+			// A flags enum also takes a combination, as in "Top, Left" or its number.
+			if(EnumType.IsDefined(typeof(FlagsAttribute), false))
+				return Enum.Parse(EnumType,EnumValue.ToString(),false);
 			return null;
 		}
 
@@ -329,9 +333,9 @@ namespace dotNETSpy.Helper
 			{
 				try
 				{
-					// Only "1" gives true; "True" or "true" give false.
+					// "1" or the text of true, in any case, gives true.
 					if(PropType == typeof(bool))
-						return val == "1"?true:false;
+						return val == "1" || string.Compare(val, bool.TrueString, true) == 0;
 					else if(PropType == typeof(char))
 						return char.Parse(val);
 				}

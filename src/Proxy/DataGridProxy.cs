@@ -255,9 +255,9 @@ namespace dotNETSpy.Proxy
 			int Row = (sdActionData["Row"] != null)? int.Parse(sdActionData["Row"]) -1 : -1;
 			int Col = (sdActionData["Col"] != null)? int.Parse(sdActionData["Col"])-1 : -1;
 
-			// Row or column alone is enough to go on; the expand, select and collapse branches
-			// then use Row, which may still be -1 for a column-only string.
-			if ((Row == -1) && (Col == -1))
+			// Every branch below acts on a row, so a column-only string, such as a recorded
+			// column-header click, is left to the mouse.
+			if (Row == -1)
 				return Status;
 
 			// Expand and Select are only applied when not already in that state, so replaying does
@@ -719,9 +719,11 @@ namespace dotNETSpy.Proxy
 			{
 				Text = Text + AddTabs(level) + dr.RelationName + ProxyUtils.RecordSeperator;
 				level = level + 1;
-				// Recurses depth first with one more tab per level, restoring level afterwards; a
-				// cycle of relations would recurse without end.
-				AppendChildTableRelations(dr.ChildTable.ChildRelations, ref Text, ref level);
+				// Recurses depth first with one more tab per level, restoring level afterwards. No
+				// path without a cycle is deeper than there are tables, so a cycle of relations,
+				// such as a table related to itself, ends there.
+				if (level <= dr.DataSet.Tables.Count)
+					AppendChildTableRelations(dr.ChildTable.ChildRelations, ref Text, ref level);
 				level = level - 1;
 			}			
 		}

@@ -55,6 +55,16 @@ namespace dotNETSpy.Proxy
 				case 1408:
 					iValue = iScrollValue;
 					break;
+				case 1400:
+				case 1402:
+					iValue -= sb.SmallChange;
+					break;
+
+				case 1401:
+				case 1403:
+					iValue += sb.SmallChange;
+					break;
+
 				case 1404:
 				case 1406:
 					iValue -= sb.LargeChange;

@@ -84,12 +84,13 @@ namespace dotNETSpy.Proxy
 			TreeNode nodeEnd = m_TreeView.GetNodeAt( ptEndClient ) ;
 
 
-			string  strActionData =  "Text=" + GetTreePath(nodeStart) ; 
+			// A click where no node lies records an empty string.
+			string  strActionData =  nodeStart!=null ? "Text=" + GetTreePath(nodeStart) : string.Empty ; 
 			if ( mi.mouseAction == MOUSE_D_AND_D)	// D'n'D
 			{
 				// Drag and drop records both paths as "Text=<from>;Text=<to>", or an empty string
-				// when nothing lies under the drop point.
-				strActionData = nodeEnd!=null ? strActionData + ";Text=" + GetTreePath(nodeEnd) : string.Empty ;	
+				// when no node lies under the start or the drop point.
+				strActionData = nodeStart!=null && nodeEnd!=null ? strActionData + ";Text=" + GetTreePath(nodeEnd) : string.Empty ;	
 				Action = -1 ;
 			}
 			else
