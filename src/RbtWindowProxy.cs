@@ -463,9 +463,8 @@ namespace dotNETSpy
         /// <returns>The datastring of the given control.</returns>
         public string GetObjectData(IntPtr hWnd, string type, int DataTestType, out int DataFormat)
         {
-            // Callers see format 1, which is FORMAT_ARRAY in DataFormats, unless the adapter
-            // overwrites it.
-            DataFormat = 1;
+            // Callers see FORMAT_ARRAY unless the adapter overwrites it.
+            DataFormat = (int)Proxy.DataFormats.FORMAT_ARRAY;
 
             Control ctrl = GetControlFromHandle(hWnd);
             if (ctrl == null)
@@ -661,9 +660,9 @@ namespace dotNETSpy
             Control ctrl = GetControlFromHandle(hWnd);
             if (ctrl == null)
             {
-                // 60006 is the documented code for a handle with no matching control. Other paths
-                // return whatever the adapter or PropertyUtility reports.
-                return 60006;
+                // The documented code for a handle with no matching control. Other paths return
+                // whatever the adapter or PropertyUtility reports.
+                return PropertyErrorConstants.PROPERR_OBJECTNOTVALID;
             }
 
             IControlProxy ctrlProxy = ProxyMgr.GetProxy(ctrl);
@@ -916,7 +915,7 @@ namespace dotNETSpy
             // context and takes no module. The delegate must also stay referenced by the caller
             // for the hook's lifetime, or the collected delegate will be called.
             IntPtr hInstance = IntPtr.Zero;
-            // Only create and destroy events are hooked, the range 0x8000 to 0x8001.
+            // Only create and destroy events are hooked.
             m_hWinEventHook = SetWinEventHook(EVENT_OBJECT_CREATE, EVENT_OBJECT_DESTROY, hInstance, WinEventDelegate, ProcId, ThreadId, WINEVENT_OUTOFCONTEXT);
             if (m_hWinEventHook == IntPtr.Zero)
             {

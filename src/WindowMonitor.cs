@@ -176,7 +176,7 @@ namespace dotNETSpy
 		/// <param name="dwmsEventTime">event time </param>
 		private void WinEventProcHandler ( IntPtr hWinEventHook, int ev, IntPtr hWnd, int idObject, int idChild, int dwEventThread, int dwmsEventTime )
 		{
-			if(idObject != 0) 
+			if(idObject != WinEventHook.OBJID_WINDOW) 
 			{
 				// We ignore any child objects other than the client area
 				// and we only care about the window.
@@ -189,7 +189,7 @@ namespace dotNETSpy
 
 			switch ( ev )
 			{
-				case 0x8000: // EVENT_OBJECT_CREATE
+				case WinEventHook.EVENT_OBJECT_CREATE:
                     // Any single caption bit is enough here. NeedInfestation applies the stricter
                     // test afterwards.
                     if (( style & (WIN32.WS_CAPTION) ) != 0)
@@ -198,7 +198,7 @@ namespace dotNETSpy
 					}
 					break;
 
-				case 0x8001: // EVENT_OBJECT_DESTROY
+				case WinEventHook.EVENT_OBJECT_DESTROY:
                     if ((style & (WIN32.WS_CAPTION)) != 0)
 					{
 						DisinfestWindow(hWnd);

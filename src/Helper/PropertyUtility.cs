@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
+using dotNETSpy.Proxy;
 
 namespace dotNETSpy.Helper
 {
@@ -151,7 +152,7 @@ namespace dotNETSpy.Helper
 				if(objPropInfo == null)
 				{
 					// 60103 means the property does not exist; SetProperty uses the same code.
-					PropErr = 60103;
+					PropErr = PropertyErrorConstants.PROPERR_UNKNOWNPROPERTY;
 					return null;
 				}
 
@@ -163,7 +164,7 @@ namespace dotNETSpy.Helper
 					
 				// A property that exists but holds null is reported as 60001.
 				if(objRet == null)
-					PropErr = 60001;
+					PropErr = PropertyErrorConstants.PROPERR_HASNOVALUE;
 
 				return objRet;
 			}
@@ -252,10 +253,10 @@ namespace dotNETSpy.Helper
 			PropertyInfo propInfo	 = objType.GetProperty(PropName);
 
 			if(propInfo == null)
-				return 60103;
+				return PropertyErrorConstants.PROPERR_UNKNOWNPROPERTY;
 
 			if(propInfo.CanWrite == false)
-				return 60101;
+				return PropertyErrorConstants.PROPERR_READONLY;
 
 			try
 			{
@@ -285,7 +286,7 @@ namespace dotNETSpy.Helper
 			{
 				Trace.Print("PropertyUtility::SetProperty(): Exception " + e.Message);
 			}
-			return 60102;
+			return PropertyErrorConstants.PROPERR_INVALIDDATATYPE;
 		}
 
 		//----------------------------------------------------------------------

@@ -132,7 +132,7 @@ namespace dotNETSpy.Proxy
 			// Any non-normal mouse action or held key marks the action as -1 even when action text
 			// was built.
 			if ((mi.mouseAction != MouseInfo.MOUSE_ACTION_NORMAL) || ProxyUtils.HasKeyState(mi.buttonFlags))
-				Action = -1;
+				Action = ActionType.ACTION_DEFAULT;
 
 			m_bNavigated = false;
 			return ActionStr;
@@ -280,7 +280,7 @@ namespace dotNETSpy.Proxy
 			}
 			else
 				// If Cell Action
-				if ((Row > -1) && (Col > -1) && (Action == 1301))
+				if ((Row > -1) && (Col > -1) && (Action == ActionType.ACTION_CLICK))
 			{
 				m_dg.CurrentCell = new DataGridCell(Row, Col);				
 				Status = 1;

@@ -97,7 +97,7 @@ namespace dotNETSpy.Proxy
 					Action = ProxyUtils.ActionClick;
 				
 				if (ProxyUtils.HasKeyState(mi.buttonFlags))
-					Action = -1;
+					Action = ActionType.ACTION_DEFAULT;
 				
 				return GetActionDataForCurrentSelection(mi);
 			} 

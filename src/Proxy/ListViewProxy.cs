@@ -58,8 +58,8 @@ namespace dotNETSpy.Proxy
 				if (mi.xStart != mi.xEnd || mi.yStart != mi.yEnd)
 					return string.Empty;
 
-				if (mi.mouseAction == 0)	// Click
-					Action = 1482;
+				if (mi.mouseAction == MouseInfo.MOUSE_ACTION_NORMAL)
+					Action = ActionType.ACTION_SELECT;
 
 				// Take the screen coordinates (xpos,ypos) and convert it to the control's 
 				// coordinate system (by taking into account the window parent recursively)
@@ -78,14 +78,14 @@ namespace dotNETSpy.Proxy
 				// ItemCheck fires before the click is turned into action data, so m_CheckState
 				// holds the state the click produced; it is reset to Indeterminate once used, so a
 				// later plain click is not reported as a check change.
-				if (list_view.CheckBoxes && mi.mouseAction == 0)
+				if (list_view.CheckBoxes && mi.mouseAction == MouseInfo.MOUSE_ACTION_NORMAL)
 				{
 					if (m_CheckState != CheckState.Indeterminate)
 					{
 						if (m_CheckState == CheckState.Checked)
-							Action = 1486;
+							Action = ActionType.ACTION_CHECK;
 						else if (m_CheckState == CheckState.Unchecked)
-							Action = 1487;
+							Action = ActionType.ACTION_UNCHECK;
 						m_CheckState = CheckState.Indeterminate;
 					}
 				}
@@ -93,7 +93,7 @@ namespace dotNETSpy.Proxy
 				// Special provision for shift/ctrl-like clicks so that they
 				// will be discarded.
 				if (ProxyUtils.HasKeyState(mi.buttonFlags))
-					Action = -1;
+					Action = ActionType.ACTION_DEFAULT;
 				return ActionToRet;
 			}
 			catch(Exception e)
@@ -160,7 +160,7 @@ namespace dotNETSpy.Proxy
 				// when the returned coordinates are 
 				// clicked. In the original rect, any point within the
 				// original rect will cause a checkbox-check event.
-				if (Action == 1486 || Action == 1487)
+				if (Action == ActionType.ACTION_CHECK || Action == ActionType.ACTION_UNCHECK)
 				{
 					// A zero-size rectangle 10 pixels left of the icon and 5 below its top places
 					// the click on the checkbox; its center is that same point.
@@ -168,8 +168,8 @@ namespace dotNETSpy.Proxy
 				
 					// To guarantee that the playback succeeds, toggle the item if
 					// necessary. 
-					if((Action == 1486 && item.Checked) ||
-						(Action == 1487 && !item.Checked)) 
+					if((Action == ActionType.ACTION_CHECK && item.Checked) ||
+						(Action == ActionType.ACTION_UNCHECK && !item.Checked)) 
 					{
 						// Toggling here first means the click made during playback flips the item
 						// into the recorded state, e.g. a recorded check on an already checked
@@ -201,9 +201,9 @@ namespace dotNETSpy.Proxy
 			// The DataTest type passed determines the information to be 
 			// retrieved.
 			String result = "";
-			if (DataTest == 1)
+			if (DataTest == ProxyUtils.ObjDataTestItems)
 			{
-				Format = 4; // Text Format
+				Format = ProxyUtils.FormatText;
 				result = GetListViewItemsText(m_Ctrl as ListView);
 			}
 			return(result);

@@ -65,9 +65,9 @@ namespace dotNETSpy.Proxy
 				DateTime StartDate = cldr.SelectionStart;
 				DateTime EndDate = cldr.SelectionEnd;
 				ActionToRet = "StartDate=" + StartDate.ToShortDateString();
-				// 0x04 is the shift flag also tested in ProxyUtils.HasKeyState, so a shift-click
+				// The shift flag is also tested in ProxyUtils.HasKeyState, so a shift-click
 				// records an EndDate even when start and end are equal.
-				if (StartDate != EndDate || (mi.buttonFlags & 0x04) > 0)
+				if (StartDate != EndDate || (mi.buttonFlags & MouseConstants.MK_SHIFT) > 0)
 				{
 					ActionToRet += ";EndDate=" + EndDate.ToShortDateString();
 				}
@@ -217,7 +217,7 @@ namespace dotNETSpy.Proxy
 		public override string GetObjectData(int DataTest, ref int Format)
 		{
 			string ret = "";
-			if (DataTest != 1)
+			if (DataTest != ProxyUtils.ObjDataTestItems)
 				return ret;
 
 			MonthCalendar cldr = m_Ctrl as MonthCalendar;

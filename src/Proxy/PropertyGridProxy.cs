@@ -24,7 +24,7 @@ namespace dotNETSpy.Proxy
 		/// <returns></returns>
 		public override string GetObjectData(int DataTest, ref int Format)
 		{
-            if (DataTest == 1)
+            if (DataTest == ProxyUtils.ObjDataTestItems)
 			{	
                 PropertyGrid pgrid = null;
 				if (m_Ctrl is PropertyGrid)
@@ -43,7 +43,7 @@ namespace dotNETSpy.Proxy
 					PropertyDescriptorCollection coll = pgrid.SelectedTab.GetProperties(objs[0]);
 
 					//Format is tab-delimited
-					Format = 4; // Text Format
+					Format = ProxyUtils.FormatText;
 					return GetGridPropertiesData(coll, objs[0]);
 				}
 				catch(Exception e)

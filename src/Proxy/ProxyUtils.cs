@@ -55,13 +55,13 @@ namespace dotNETSpy.Proxy
 		/// <returns></returns>
 		public static bool HasKeyState(int Flags)
 		{
-			// 32, 8 and 4 are the key bits tested on the mouse flags; 4 is the same bit
-			// MonthCalendarProxy reads as shift.
-			if ((Flags & 32) > 0)
+			// ALT, CTRL and SHIFT are the key bits tested on the mouse flags; SHIFT is the same
+			// bit MonthCalendarProxy reads.
+			if ((Flags & MouseConstants.MK_ALT) > 0)
 				return true;
-			if ((Flags & 8) > 0)
+			if ((Flags & MouseConstants.MK_CONTROL) > 0)
 				return true;
-			if ((Flags & 4) > 0)
+			if ((Flags & MouseConstants.MK_SHIFT) > 0)
 				return true;
 			return false;
 		}

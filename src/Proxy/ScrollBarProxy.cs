@@ -19,13 +19,11 @@ namespace dotNETSpy.Proxy
 		/// <returns></returns>
 		public override int PlaybackAction(String Actionstr, int ActionType)
 		{
-			// Only actions 1400 to 1413 are handled; any other returns -1 untouched.
-			if (ActionType < 1400 || ActionType > 1413)
+			// Only the scroll actions, LINEUP to RIGHT, are handled; any other returns -1 untouched.
+			if (ActionType < ScrollConstants.SCROLLACTION_LINEUP || ActionType > ScrollConstants.SCROLLACTION_RIGHT)
 				return -1;
 			
-			ScrollBar sb = null;
-			if (m_Ctrl is ScrollBar)
-				sb = m_Ctrl as ScrollBar;
+			ScrollBar sb = m_Ctrl as ScrollBar;
 			if (sb == null)
 				return -1;
   
@@ -49,39 +47,39 @@ namespace dotNETSpy.Proxy
 
 			switch (ActionType)
 			{
-				case 1409:
+				case ScrollConstants.SCROLLACTION_VERTSCROLLTO:
 					iValue = iScrollValue;
 					break;
-				case 1408:
+				case ScrollConstants.SCROLLACTION_HORIZSCROLLTO:
 					iValue = iScrollValue;
 					break;
-				case 1400:
-				case 1402:
+				case ScrollConstants.SCROLLACTION_LINEUP:
+				case ScrollConstants.SCROLLACTION_LINELEFT:
 					iValue -= sb.SmallChange;
 					break;
 
-				case 1401:
-				case 1403:
+				case ScrollConstants.SCROLLACTION_LINEDOWN:
+				case ScrollConstants.SCROLLACTION_LINERIGHT:
 					iValue += sb.SmallChange;
 					break;
 
-				case 1404:
-				case 1406:
+				case ScrollConstants.SCROLLACTION_PAGEUP:
+				case ScrollConstants.SCROLLACTION_PAGELEFT:
 					iValue -= sb.LargeChange;
 					break;
 
-				case 1405:
-				case 1407:
+				case ScrollConstants.SCROLLACTION_PAGEDOWN:
+				case ScrollConstants.SCROLLACTION_PAGERIGHT:
 					iValue += sb.LargeChange;
 					break;
 				
-				case 1410:
-				case 1411:
+				case ScrollConstants.SCROLLACTION_TOP:
+				case ScrollConstants.SCROLLACTION_LEFT:
 					iValue = sb.Minimum;
 					break;
 
-				case 1412:
-				case 1413:
+				case ScrollConstants.SCROLLACTION_BOTTOM:
+				case ScrollConstants.SCROLLACTION_RIGHT:
 					iValue = sb.Maximum;
 					break;
 				

@@ -21,8 +21,8 @@ namespace dotNETSpy.Proxy
 		{	
 			// The tab is read after the click has selected it, so SelectedIndex is already the
 			// clicked tab.
-			if (mi.mouseAction == 0)
-				Action = 1482;
+			if (mi.mouseAction == MouseInfo.MOUSE_ACTION_NORMAL)
+				Action = ActionType.ACTION_SELECT;
 
 			TabControl tabctrl = m_Ctrl as TabControl;
 			if (tabctrl == null)
@@ -36,7 +36,7 @@ namespace dotNETSpy.Proxy
 			// Special provision for shift/ctrl-like clicks so that they
 			// will be discarded.
 			if (ProxyUtils.HasKeyState(mi.buttonFlags))
-				Action = -1; 
+				Action = ActionType.ACTION_DEFAULT;
 			return ActionToRet;
 		}
 	
@@ -107,7 +107,7 @@ namespace dotNETSpy.Proxy
 			string info = "";
 			try
 			{
-				if (DataTest == 1)
+				if (DataTest == ProxyUtils.ObjDataTestItems)
 				{
 					foreach (TabPage ctrlPage in tabctrl.TabPages)
 					{

@@ -128,7 +128,7 @@ namespace dotNETSpy.Proxy
 		{
 			// Registering default data test
 			DataTests = new object[1];
-			DataTests[0] = new DataTest(1u, DATATEST_NAME, DATATEST_DESCRIPTION, true);
+			DataTests[0] = new DataTest(DataTestType.DATATEST_CONTENTS, DATATEST_NAME, DATATEST_DESCRIPTION, true);
 			return(1);
 		}
 		
@@ -143,7 +143,7 @@ namespace dotNETSpy.Proxy
 		{	
 			Trace.Print("GetObjectData called:" + DataTest);
 			StringBuilder sb = new StringBuilder();
-			if (DataTest == 1)
+			if (DataTest == DataTestType.DATATEST_CONTENTS)
 			{
 				// One button per line
 				foreach (ToolBarButton tbBtn in m_ToolBar.Buttons)

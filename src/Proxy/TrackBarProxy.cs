@@ -36,15 +36,15 @@ namespace dotNETSpy.Proxy
 			
 			switch(mi.mouseAction)
 			{
-				case 2: // Drag
-				Action = (m_TrackBar.Orientation == Orientation.Horizontal) ? 1408 : 1409;
+				case ActionType.ACTION_MOUSEDRAG:
+				Action = (m_TrackBar.Orientation == Orientation.Horizontal) ? ScrollConstants.SCROLLACTION_HORIZSCROLLTO : ScrollConstants.SCROLLACTION_VERTSCROLLTO;
 				break;
-				case 0: // Click
+				case MouseInfo.MOUSE_ACTION_NORMAL:
 					// Equal values leave Action as it was passed in.
 					if (m_PrevValue > m_TrackBar.Value)
-						Action = (m_TrackBar.Orientation == Orientation.Horizontal) ? 1406 : 1405;
+						Action = (m_TrackBar.Orientation == Orientation.Horizontal) ? ScrollConstants.SCROLLACTION_PAGELEFT : ScrollConstants.SCROLLACTION_PAGEDOWN;
 					else if(m_PrevValue < m_TrackBar.Value)
-						Action = (m_TrackBar.Orientation == Orientation.Horizontal) ? 1407 : 1404;
+						Action = (m_TrackBar.Orientation == Orientation.Horizontal) ? ScrollConstants.SCROLLACTION_PAGERIGHT : ScrollConstants.SCROLLACTION_PAGEUP;
 					break;
 			}
 

@@ -19,13 +19,13 @@ namespace dotNETSpy.Proxy
 		private const int MOUSE_DOUBLECLICK = 1 ;
 		private const int MOUSE_D_AND_D = 2 ;
 
-		private const int DATATEST_TREE_TEXT = 1 ;
+		private const int DATATEST_TREE_TEXT = DataTestType.DATATEST_CONTENTS ;
 
-		private const int INSP_TREENODE = 1482 ;
-		private const int TVCHECKNODE = 1486 ;
-		private const int TVUNCHECKNODE = 1487 ;
-		private const int TVEXPANDNODE = 1489 ;
-		private const int TVCOLLAPSENODE = 1490 ;
+		private const int TVSELECTNODE = ActionType.ACTION_SELECT ;
+		private const int TVCHECKNODE = ActionType.ACTION_CHECK ;
+		private const int TVUNCHECKNODE = ActionType.ACTION_UNCHECK ;
+		private const int TVEXPANDNODE = ActionType.ACTION_EXPAND ;
+		private const int TVCOLLAPSENODE = ActionType.ACTION_COLLAPSE ;
 
 		protected TreeView			m_TreeView ;
 		private int					m_TreeAction = -1 ;
@@ -110,7 +110,7 @@ namespace dotNETSpy.Proxy
 				// selection.
 				Action = m_TreeAction ;
 				if ( m_CurrNode == null && nodeStart != null &&  m_TreeAction == -1 )
-					Action = INSP_TREENODE;
+					Action = TVSELECTNODE;
 
 				if (mi.mouseAction == MOUSE_DOUBLECLICK)	// double-click
 					m_bMouseDblClick = true;
@@ -228,7 +228,7 @@ namespace dotNETSpy.Proxy
 				node.Checked = true ;
 				break;
 
-				case INSP_TREENODE :
+				case TVSELECTNODE :
 				node.TreeView.SelectedNode = node ;
 				break;
 
