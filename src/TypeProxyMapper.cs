@@ -135,7 +135,7 @@ namespace dotNETSpy
 			IControlProxy p = null;
 			try
 			{
-				IntPtr ptr = WIN32.GetProp(ctrl.Handle, "PROXY");
+				IntPtr ptr = WIN32.GetProp(ctrl.Handle, RobotConstants.CTRL_PROXY_ATTRIBUTE);
 				if(ptr != IntPtr.Zero)
 				{
 					p = Marshal.GetObjectForIUnknown(ptr) as IControlProxy;
@@ -158,7 +158,7 @@ namespace dotNETSpy
 
 			// if the proxy already exists for this control
 			// then dont create again
-			IntPtr ptr = WIN32.GetProp(Ctrl.Handle , "PROXY" ) ;
+			IntPtr ptr = WIN32.GetProp(Ctrl.Handle , RobotConstants.CTRL_PROXY_ATTRIBUTE ) ;
 			if(ptr != IntPtr.Zero)
 				return 1;
 
@@ -177,7 +177,7 @@ namespace dotNETSpy
 				if(ptr != IntPtr.Zero)
 				{
 					// try to store the proxy against the control's window handle
-					if ( WIN32.SetProp( Ctrl.Handle , "PROXY" , ptr ) )
+					if ( WIN32.SetProp( Ctrl.Handle , RobotConstants.CTRL_PROXY_ATTRIBUTE , ptr ) )
 					{
 						Trace.Print("ProxyMgr::InitializeProxy() : Proxy created for " + Ctrl);
 
@@ -240,7 +240,7 @@ namespace dotNETSpy
 
 				c.HandleDestroyed -= new EventHandler( OnControlHandleDestroyed ) ;
 
-				IntPtr ptrProxy = WIN32.RemoveProp(c.Handle, "PROXY");
+				IntPtr ptrProxy = WIN32.RemoveProp(c.Handle, RobotConstants.CTRL_PROXY_ATTRIBUTE);
 				if(ptrProxy != IntPtr.Zero)
 				{
 					int iRefCount = Marshal.Release(ptrProxy); // proxy was AddRefed in InitializeProxy

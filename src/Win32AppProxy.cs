@@ -108,7 +108,7 @@ namespace dotNETSpy
             {
                 m_WndInfestor.InfestWindow( hWnd );
                 // If several windows carry the property, the last one enumerated wins.
-                if ( WIN32.GetProp( hWnd , "RBTSPYWINPROXY" ) != IntPtr.Zero ) 
+                if ( WIN32.GetProp( hWnd , RobotConstants.RBT_SPY ) != IntPtr.Zero ) 
                     m_MainWindowHandle = hWnd ; 
             }
             catch( Exception e2 )

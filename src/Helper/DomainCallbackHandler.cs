@@ -114,7 +114,7 @@ namespace dotNETSpy.Helper
 		{	
 			// The window property marks a control that already has a proxy, so a proxy is created
 			// at most once per window.
-			IntPtr ptr = WIN32.GetProp(Ctrl.Handle,"PROXY");			
+			IntPtr ptr = WIN32.GetProp(Ctrl.Handle,RobotConstants.CTRL_PROXY_ATTRIBUTE);			
 			if(ptr == IntPtr.Zero)
 			{
 				// must create proxy
@@ -185,7 +185,7 @@ namespace dotNETSpy.Helper
 				IntPtr ptr;				
 				// A non-zero property means a proxy is already stored on this window; setting it
 				// again would add another COM reference.
-				if(WIN32.GetProp(hWnd,"RBTSPYWINPROXY") != IntPtr.Zero)
+				if(WIN32.GetProp(hWnd,RobotConstants.RBT_SPY) != IntPtr.Zero)
 				{
 					Trace.Print("\r\n DomainCallbackHandler::InfestWindowInDomain( ).Window " + hWnd + " is already infested");
 					return true;
@@ -203,7 +203,7 @@ namespace dotNETSpy.Helper
 				// on the window.
 				ptr = Marshal.GetIUnknownForObject(IRbtWndProxy);
 				
-				WIN32.SetProp(hWnd,"RBTSPYWINPROXY",ptr);				
+				WIN32.SetProp(hWnd,RobotConstants.RBT_SPY,ptr);				
 
 				Trace.Print("\r\n DomainCallbackHandler::InfestWindowInDomain( ). proxy set ");
 				return true;
