@@ -621,7 +621,7 @@ namespace dotNETSpy
 
             try
             {
-                IControlProxy proxy = ProxyMgr.GetProxy(ctrl) as IControlProxy;
+                IControlProxy proxy = ProxyMgr.GetProxy(ctrl);
                 if (proxy != null)
                 {
                     string[] AllProps = proxy.GetPropertyNames();
@@ -785,9 +785,8 @@ namespace dotNETSpy
 
             if (ctrl != null)
             {
-                // GetChildIndex's result is cast to int. A top-level control is documented to give
-                // -1.
-                Index = (int)RobotGeneralUtility.GetChildIndex(ctrl);
+                // A top-level control is documented to give -1.
+                Index = RobotGeneralUtility.GetChildIndex(ctrl);
                 return ctrl;
             }
             return null;
@@ -877,7 +876,7 @@ namespace dotNETSpy
             }
             // When m_hWnd is not a control here, ctrl is null at this point and is passed to
             // GetChildIndex unchanged.
-            Index = (int)RobotGeneralUtility.GetChildIndex(ctrl);
+            Index = RobotGeneralUtility.GetChildIndex(ctrl);
             return ctrl;
         }
 	}
@@ -914,9 +913,8 @@ namespace dotNETSpy
             // A managed delegate cannot be mapped into another process, so the hook is out of
             // context and takes no module. The delegate must also stay referenced by the caller
             // for the hook's lifetime, or the collected delegate will be called.
-            IntPtr hInstance = IntPtr.Zero;
             // Only create and destroy events are hooked.
-            m_hWinEventHook = SetWinEventHook(EVENT_OBJECT_CREATE, EVENT_OBJECT_DESTROY, hInstance, WinEventDelegate, ProcId, ThreadId, WINEVENT_OUTOFCONTEXT);
+            m_hWinEventHook = SetWinEventHook(EVENT_OBJECT_CREATE, EVENT_OBJECT_DESTROY, IntPtr.Zero, WinEventDelegate, ProcId, ThreadId, WINEVENT_OUTOFCONTEXT);
             if (m_hWinEventHook == IntPtr.Zero)
             {
                 return false;

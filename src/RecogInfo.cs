@@ -43,8 +43,7 @@ namespace dotNETSpy
 		{
 			get
 			{		
-				RecogInfo recInfo = new RecogInfo( 0, "", -1, "", "" , "");
-				return recInfo;
+				return new RecogInfo( 0, "", -1, "", "" , "");
 			}
 		}
 	}

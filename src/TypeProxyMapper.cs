@@ -222,7 +222,7 @@ namespace dotNETSpy
 				return;
 
 			IControlProxy p = null;
-			if ( (p = GetProxy(sender as Control)) == null)
+			if ( (p = GetProxy(c)) == null)
 				return;
 
 			try
@@ -295,8 +295,7 @@ namespace dotNETSpy
 					}
 
 				}
-				Type BaseType = CurrentType.BaseType;
-				CurrentType = BaseType ;
+				CurrentType = CurrentType.BaseType ;
 			} while( CurrentType.IsSubclassOf( typeof (Control) ) );
 
 			return proxyType ;
@@ -314,8 +313,8 @@ namespace dotNETSpy
 			// Path.HasExtension extension goes to LoadWithPartialName, and text with an extension
 			// goes to LoadFrom. Each failure is only logged.
 			bool bPathFormatCorrect = System.IO.Path.HasExtension( AssemblyFile );
-			bool bAssemblyFullNameCorrect = ( AssemblyFile.IndexOf("PublicKeyToken") == -1 ) ? false : true ;
-			bAssemblyFullNameCorrect &= ( AssemblyFile.IndexOf("Version") == -1) ? false : true ;
+			bool bAssemblyFullNameCorrect = AssemblyFile.IndexOf("PublicKeyToken") != -1 ;
+			bAssemblyFullNameCorrect &= AssemblyFile.IndexOf("Version") != -1 ;
 
 			try
 			{

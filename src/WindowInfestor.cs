@@ -53,7 +53,7 @@ namespace dotNETSpy
 			{
 				Trace.Print(
 					string.Format( "Callback Window Destroying proxy for hWnd {0:x}",
-					((IntPtr)hWnd).ToInt32()));
+					hWnd.ToInt32()));
 
 				if ( CleanupWindowProxy ( hWnd ) == false )
 				{

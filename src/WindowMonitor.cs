@@ -87,7 +87,7 @@ namespace dotNETSpy
 				Trace.Print ( "WindowMonitor::StartMonitor( ) Created Delegate objects" );
 				// pass these delegates to the helper
 				bSuccess = HELPER.StartMonitor( m_delCreate,
-					m_delDestroy ) < 0 ? false : true;
+					m_delDestroy ) >= 0;
 			}
 			if ( bSuccess )
 			{
@@ -125,7 +125,7 @@ namespace dotNETSpy
 			{
 				// Win9X and other non-NT platforms: the THelper branch
 				Trace.Print("StopMonitor(): Win32Windows Platform. Calling StopMonitor on Helper class");
-				ret = HELPER.StopMonitor() < 0 ? false : true;
+				ret = HELPER.StopMonitor() >= 0;
 			}
 			else
 			{

@@ -168,9 +168,6 @@ namespace dotNETSpy.Helper
 			// m_RetObj.
 			DomainEnum.Enumerate();
 			
-			if(m_RetObj == null)
-				return null;
-
 			return m_RetObj as Control;
 		}
 		//----------------------------------------------------------------------

@@ -148,7 +148,7 @@ namespace dotNETSpy.Helper
 				ControlFinder Finder = new ControlFinder();
 				// Runs inside the target domain, so the fallback FindControl calls start their
 				// domain walk from here.
-				ctrl = Finder.GetChildControlFromDiffList(Parent,Index) as Control;
+				ctrl = Finder.GetChildControlFromDiffList(Parent,Index);
 			}
 			if(ctrl == null)
 				m_Ret = -1;

@@ -342,8 +342,7 @@ namespace dotNETSpy.Helper
 				}
 				catch(Exception e)
 				{
-					string txt = e.Message;
-					Trace.Print("FormatpropertyValue::SetValue:Exception :" + txt);
+					Trace.Print("FormatpropertyValue::SetValue:Exception :" + e.Message);
 				}
 			}
 
@@ -371,9 +370,8 @@ namespace dotNETSpy.Helper
 					return true;
 				}			
 			}
-			catch(Exception e )
+			catch(Exception)
 			{
-				string txt = e.Message;
 			}
 			return false;
 		}

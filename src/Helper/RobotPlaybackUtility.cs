@@ -94,9 +94,8 @@ namespace dotNETSpy.Helper
 				WIN32.EnumWindowsProc callback = new WIN32.EnumWindowsProc(EnumChildProc);
 				WIN32.EnumChildWindows	(parent.Handle , callback,parent.Handle);  
 			}
-			catch(Exception e)
+			catch(Exception)
 			{
-				string txt = e.Message;
 			}
 			g_RecInfo		= RecogInfo.Empty;
 			// g_Ctrl is overwritten on every callback, so it is trusted only when m_Ret shows a
@@ -121,7 +120,7 @@ namespace dotNETSpy.Helper
 			
 			try
 			{
-				IntPtr parent			= (IntPtr)WIN32.GetParent(hWnd);
+				IntPtr parent			= WIN32.GetParent(hWnd);
 				// Only direct children of the searched parent match; returning false stops
 				// EnumChildWindows.
 				if(g_Ctrl != null && parent == lParam && DoesControlMatchRecinfo(g_Ctrl,g_RecInfo) )
@@ -132,7 +131,6 @@ namespace dotNETSpy.Helper
 			}
 			catch(Exception e )
 			{
-				string txt = e.Message;
 				Trace.Print("RobotPlaybackUtility::EnumChildProc: Exception " + e.Message);
 
 			}
@@ -177,12 +175,11 @@ namespace dotNETSpy.Helper
 			bool NameMatch			= false;
 			bool TypeMatch			= false;
 			bool IndexMatch			= false;
-			bool TextMatch			= false;
 
 			// Without a name, matching relies on the recorded index; an index of -1 then drops the
 			// index check.
-			bool NameAvailable		= recinfo.Name!=null&&recinfo.Name != ""?true:false;
-			bool IndexAvailable		= recinfo.Index > -1?true:false;
+			bool NameAvailable		= recinfo.Name!=null&&recinfo.Name != "";
+			bool IndexAvailable		= recinfo.Index > -1;
 
 			try
 			{
@@ -201,7 +198,7 @@ namespace dotNETSpy.Helper
 				}
 				
 				// IndexMatch starts true only when no index is to be checked.
-				IndexMatch = IndexAvailable?false:true;
+				IndexMatch = !IndexAvailable;
 				if(CtrlToFind == null )
 					return false;
 			
@@ -235,7 +232,7 @@ namespace dotNETSpy.Helper
 	
 				// True when no text was recorded or the text is equal; a recorded text that
 				// differs fails the match.
-				bool bTextEmpty			=	recinfo.Text == null || recinfo.Text == string.Empty ? true:false;
+				bool bTextEmpty			=	recinfo.Text == null || recinfo.Text == string.Empty;
 				if(!bTextEmpty && CtrlToFind.Text == recinfo.Text)
 				{									
 					bTextEmpty = true;			
@@ -244,9 +241,8 @@ namespace dotNETSpy.Helper
 				// Non-short-circuit & is harmless here since all values are already computed.
 				return NameMatch & TypeMatch & IndexMatch & bTextEmpty;
 			}
-			catch(Exception e )
+			catch(Exception)
 			{
-				string txt = e.Message;							
 			}
 			return false;
 		}	

@@ -70,7 +70,7 @@ namespace dotNETSpy.Proxy
 				PropertyInfo lbItem = type.GetProperty("SelectedItem");
 				if (lbItem == null)
 					return "";
-				object value = lbItem.GetValue(m_Ctrl, null);;
+				object value = lbItem.GetValue(m_Ctrl, null);
 				if (value != null) 
 				{
 					// Action is only set when an item is selected; otherwise the caller's value

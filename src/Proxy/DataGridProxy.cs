@@ -233,8 +233,7 @@ namespace dotNETSpy.Proxy
 					else
 						return -1;
 
-			Point center = ProxyUtils.GetRectCenterPoint(RectPlaybackPoint);
-			ptStart = ptEnd = center;
+			ptStart = ptEnd = ProxyUtils.GetRectCenterPoint(RectPlaybackPoint);
 			return 1;
 		}
 		
@@ -299,9 +298,7 @@ namespace dotNETSpy.Proxy
 			}
 			else if (DataTest == DATATEST_VISIBLE_DATA)
 			{
-				DataSet ds = null;
-				if (m_dg.DataSource is DataSet)
-					ds = m_dg.DataSource as DataSet;
+				DataSet ds = m_dg.DataSource as DataSet;
 
 				if (ds != null)
 					str = GetDataFromTable(ds.Tables[m_dg.DataMember], true);

@@ -73,8 +73,7 @@ namespace dotNETSpy.Proxy
 				// maps it in terms of absolute screen coords
 				r = m_lb.RectangleToScreen(r);
 				// get the point for this rectangle
-				Point center = ProxyUtils.GetRectCenterPoint(r);
-				ptStart = ptEnd = center;
+				ptStart = ptEnd = ProxyUtils.GetRectCenterPoint(r);
 				return 1;
 			}
 

@@ -177,8 +177,7 @@ namespace dotNETSpy.Proxy
 						item.Checked = !item.Checked;
 					}
 				}
-				Point ptReported = ProxyUtils.GetRectCenterPoint(rect);
-				ptStart = ptEnd = ptReported;
+				ptStart = ptEnd = ProxyUtils.GetRectCenterPoint(rect);
 				return(1);
 			}
 			catch(Exception e)

@@ -46,9 +46,8 @@ namespace dotNETSpy.Proxy
 					Format = ProxyUtils.FormatText;
 					return GetGridPropertiesData(coll, objs[0]);
 				}
-				catch(Exception e)
+				catch(Exception)
 				{
-					string ex = e.Message;
 				}
 			}
 			return string.Empty;

@@ -86,8 +86,7 @@ namespace dotNETSpy.Proxy
 				}
 			}
 			Rectangle rectTab = tabctrl.RectangleToScreen(tabctrl.GetTabRect(iIndex));
-			Point ptxx = ProxyUtils.GetRectCenterPoint(rectTab);
-			ptStart = ptEnd = ptxx;
+			ptStart = ptEnd = ProxyUtils.GetRectCenterPoint(rectTab);
             return 1;
 		}
 

@@ -107,8 +107,6 @@ namespace dotNETSpy.Proxy
 				Rectangle rect = m_ToolBar.RectangleToScreen(toolBarBtn.Rectangle);
 				if (sData["Location"] == DROPDOWN_BTN_LOCATION)
 				{
-					// Get the dimensions based on the button image 
-					Size szImage = m_ToolBar.ButtonSize; 
 					// The arrow part is taken as the right 15 pixels of the button.
 					int wDropDown = 15;
 					rect = new Rectangle(rect.Right - wDropDown, rect.Y, wDropDown, rect.Height );
@@ -280,7 +278,7 @@ namespace dotNETSpy.Proxy
 			{
 				// With Index -1 the first match is returned; otherwise the counter rises only on
 				// matches, so Index picks the nth same-text button, counting from 0.
-				if (tb.Text == Text && !((Index != -1) && (Index == -1 || iIndex++ != Index)))
+				if (tb.Text == Text && !(Index != -1 && iIndex++ != Index))
 					return (tb);
 			}
 			return null;
@@ -300,8 +298,7 @@ namespace dotNETSpy.Proxy
 			int iIndex = 0;
 			foreach (ToolBarButton tb in m_ToolBar.Buttons)
 			{
-				if (tb.ToolTipText == ToolTipText && !((Index != -1) && 
-					(Index == -1 || iIndex++ != Index)))
+				if (tb.ToolTipText == ToolTipText && !(Index != -1 && iIndex++ != Index))
 					return (tb);
 			}
 			return null;
@@ -319,7 +316,7 @@ namespace dotNETSpy.Proxy
 			foreach (ToolBarButton tb in m_ToolBar.Buttons)
 			{
 				if ((tb.Text == string.Empty) && (tb.ToolTipText == string.Empty)
-					&& !((Index != -1) && (Index == -1 || iIndex++ != Index)))
+					&& !(Index != -1 && iIndex++ != Index))
 					return (tb);
 			}
 			return null;

@@ -272,7 +272,7 @@ namespace dotNETSpy.Proxy
 		/// </summary>
 		private void OnTreeNodeChecked(object sender, TreeViewEventArgs e)
 		{
-			m_CurrNode = (e.Node as TreeNode) ;
+			m_CurrNode = e.Node ;
 
 			if ( m_CurrNode.Checked )
 				m_TreeAction = TVCHECKNODE ;
@@ -344,11 +344,9 @@ namespace dotNETSpy.Proxy
 				return -1 ;
 
 			int iIndex = 0;
-			TreeNode n = null;
 
-			foreach (TreeNode tmpNode in NodesColl)
+			foreach (TreeNode n in NodesColl)
 			{
-				n = tmpNode;
 				if ( n == Node )
 				{
 					break;
