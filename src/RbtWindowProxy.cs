@@ -8,7 +8,6 @@ namespace dotNETSpy
 	using System.Windows.Forms;
 	using dotNETSpy.Helper;
     using dotNETSpy.Proxy;
-	using WinEventDelegate = dotNETSpy.WinEventHook.WinEventProc;
 	
 	/// <summary>
 	/// This is the main interface exposed by the RobotProxies library. This instance needs to be

@@ -208,7 +208,7 @@ namespace dotNETSpy
 				default:
 					return; // we're not interested in any other event
 			}//switch
-		}// RBTProcessEvent()
+		}// WinEventProcHandler()
 
 		/// <summary>
 		/// Stops monitoring when the application exits, so the hook and the native callbacks are

@@ -108,10 +108,10 @@ namespace dotNETSpy.Helper
 			// each walk to keep runs apart.
 			m_WindowsCtrlsList.Clear();
 
-			WIN32.EnumWindowsProc CrossDomainProc = new WIN32.EnumWindowsProc(ChildProc);
+			WIN32.EnumWindowsProc childProc = new WIN32.EnumWindowsProc(ChildProc);
 			// EnumChildWindows visits all descendants; the parent handle is passed as lParam so
 			// ChildProc can keep only direct children.
-			WIN32.EnumChildWindows(hWndParent,CrossDomainProc,hWndParent); 
+			WIN32.EnumChildWindows(hWndParent,childProc,hWndParent); 
 						
 			// A copy is returned because the shared list is cleared right after.
 			IntPtr[] retArray = new IntPtr[m_WindowsCtrlsList.Count];

@@ -139,17 +139,17 @@ namespace dotNETSpy.Proxy
 				if (DataTest == ProxyUtils.ObjDataTestItems)
 				{
 					Type type = m_Ctrl.GetType();
-					PropertyInfo ratingProp = type.GetProperty("Items");
-					if (ratingProp == null)
+					PropertyInfo itemsProp = type.GetProperty("Items");
+					if (itemsProp == null)
 						return "";
 					
-					object ratingValue = ratingProp.GetValue(m_Ctrl, null);
-					if ( ratingValue == null)
+					object itemsValue = itemsProp.GetValue(m_Ctrl, null);
+					if ( itemsValue == null)
 						return "";
 					
-					if ( ratingValue is IList)
+					if ( itemsValue is IList)
 					{
-						System.Collections.IList list = ratingValue as IList;
+						System.Collections.IList list = itemsValue as IList;
 						foreach (object obj in list)
 						{
 							// Items are joined by CRLF with no trailing separator, e.g. items a

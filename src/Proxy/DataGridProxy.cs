@@ -338,11 +338,11 @@ namespace dotNETSpy.Proxy
 			if ( objDGCaption == null)
 				return RectReturn;
 			
-			Type tableType = objDGCaption.GetType();
+			Type captionType = objDGCaption.GetType();
 			// backButtonRect is a non-public field of the caption object; its rectangle is in grid
 			// client coordinates, hence the screen conversion. Missing field or caption gives
 			// Rectangle.Empty.
-			FieldInfo fi = tableType.GetField(FIELD_BACKBTN_RECT, BindingFlags.NonPublic | BindingFlags.Instance);
+			FieldInfo fi = captionType.GetField(FIELD_BACKBTN_RECT, BindingFlags.NonPublic | BindingFlags.Instance);
 			
 			object objRect = null;
 			if ( fi != null)
@@ -371,9 +371,9 @@ namespace dotNETSpy.Proxy
 			if ( objDGCaption == null)
 				return RectReturn;
 			
-			Type tableType = objDGCaption.GetType();
+			Type captionType = objDGCaption.GetType();
 			// Same lookup as GetBackButtonRect using the downButtonRect field.
-			FieldInfo fi = tableType.GetField(FIELD_PARENT_DETAILSBTN_RECT, BindingFlags.NonPublic | BindingFlags.Instance);
+			FieldInfo fi = captionType.GetField(FIELD_PARENT_DETAILSBTN_RECT, BindingFlags.NonPublic | BindingFlags.Instance);
 
 			object objRect = null;
 			if ( fi != null)
@@ -393,10 +393,10 @@ namespace dotNETSpy.Proxy
 		//		Object that refers to the DataGridCaption Object
 		private object GetDataGridCaption()
 		{
-			Type tableType = m_dg.GetType();
+			Type gridType = m_dg.GetType();
 			
 			// Fetch Caption using reflection
-			PropertyInfo piCaption = tableType.GetProperty(PROP_DATAGRID_CAPTION, BindingFlags.NonPublic | BindingFlags.Instance);
+			PropertyInfo piCaption = gridType.GetProperty(PROP_DATAGRID_CAPTION, BindingFlags.NonPublic | BindingFlags.Instance);
 			if (piCaption != null)
 				return piCaption.GetValue(m_dg, null);
 
@@ -417,7 +417,7 @@ namespace dotNETSpy.Proxy
 			if ( objDGCaption == null)
 				return ActionStr;
 			
-			Type tableType = objDGCaption.GetType();
+			Type captionType = objDGCaption.GetType();
 			
 			bool BackButtonVisible	= true;
 			bool DownButtonVisible	= true;
@@ -427,11 +427,11 @@ namespace dotNETSpy.Proxy
 			//	on those buttons
 
 			// Fetch Caption using reflection
-			PropertyInfo piProp = tableType.GetProperty("BackButtonVisible", BindingFlags.NonPublic | BindingFlags.Instance);
+			PropertyInfo piProp = captionType.GetProperty("BackButtonVisible", BindingFlags.NonPublic | BindingFlags.Instance);
 			if ( piProp != null)
 				BackButtonVisible &= Convert.ToBoolean(piProp.GetValue(objDGCaption, null));
 			
-			piProp = tableType.GetProperty("DownButtonVisible", BindingFlags.NonPublic | BindingFlags.Instance);
+			piProp = captionType.GetProperty("DownButtonVisible", BindingFlags.NonPublic | BindingFlags.Instance);
 			if ( piProp != null)
 				DownButtonVisible &= Convert.ToBoolean(piProp.GetValue(objDGCaption, null));
 
@@ -446,7 +446,7 @@ namespace dotNETSpy.Proxy
 			// Use reflection to call 'FindLocation' of the datagrid Caption object
 			// FindLocation(int x, int y)
 			// Includes hit-test button symbol around the region of the back button 
-			MethodInfo miFindLocation = tableType.GetMethod("FindLocation", BindingFlags.NonPublic | BindingFlags.Instance);
+			MethodInfo miFindLocation = captionType.GetMethod("FindLocation", BindingFlags.NonPublic | BindingFlags.Instance);
 			if ( miFindLocation != null)
 			{
 				// FindLocation takes client coordinates; the result is compared as 1 for the back
@@ -644,21 +644,21 @@ namespace dotNETSpy.Proxy
 		//		Data contained in that table, and optional child tables
 		private string GetDataFromTable(DataTable Table, bool IncludeChildRelations)
 		{
-			string		ColumnNames = "";
+			string		strData = "";
 			DataRow		Row;
 			
 			// The table name heads the block only when child relations are not listed, i.e. when
 			// several tables are dumped together.
 			if ( !IncludeChildRelations )
-				ColumnNames = ColumnNames + Table.TableName + ProxyUtils.RecordSeperator;
+				strData = strData + Table.TableName + ProxyUtils.RecordSeperator;
 			
 			DataColumnCollection Columns = Table.Columns;
 
 			for(int i = 0; i < Columns.Count ; i++)
 			{
-				ColumnNames += Columns[i].ColumnName + ProxyUtils.FieldSeperator;
+				strData += Columns[i].ColumnName + ProxyUtils.FieldSeperator;
 			}
-			ColumnNames += ProxyUtils.RecordSeperator;
+			strData += ProxyUtils.RecordSeperator;
 			
 			DataRowCollection Rows = Table.Rows;
 
@@ -666,7 +666,7 @@ namespace dotNETSpy.Proxy
 			for( int i = 0 ; i< Rows.Count ; i++)
 			{
 				Row = Rows[i];
-				ColumnNames = ColumnNames + GetDataFromRow(Row) + ProxyUtils.RecordSeperator;
+				strData = strData + GetDataFromRow(Row) + ProxyUtils.RecordSeperator;
 				
 				// If Child Tables Required to be included within this table,
 				if ( IncludeChildRelations)
@@ -675,11 +675,11 @@ namespace dotNETSpy.Proxy
 					int level = 1;
 					// The relation tree is appended under every row, so each row is followed by
 					// the same relation names rather than that row's child data.
-					AppendChildTableRelations(drcoll,ref ColumnNames, ref level);
+					AppendChildTableRelations(drcoll,ref strData, ref level);
 				}
 			}
 
-			return ColumnNames;
+			return strData;
 		}
 		
 		// Summary:

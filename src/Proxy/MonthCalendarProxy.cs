@@ -153,9 +153,9 @@ namespace dotNETSpy.Proxy
 				clickCol += 2;
 
 			Rectangle relativeRect = cldr.RectangleToScreen(cldr.ClientRectangle); 
-			Rectangle colorRect = new Rectangle(relativeRect.X + clickCol * TotalWidth, relativeRect.Y + clickRow * TotalHeight, 10,5);
+			Rectangle clickRect = new Rectangle(relativeRect.X + clickCol * TotalWidth, relativeRect.Y + clickRow * TotalHeight, 10,5);
 		
-            ptStart = ptEnd = ProxyUtils.GetRectCenterPoint(colorRect);
+            ptStart = ptEnd = ProxyUtils.GetRectCenterPoint(clickRect);
 
 			// The computed point is only a guess from fixed proportions, so it is checked by
 			// hit-testing and rejected unless it lands on the recorded date.
